@@ -19,6 +19,8 @@ http {
   server {
     listen 127.0.0.1:8080;
     root $site;
+    charset utf-8;
+    location /App_Data/ { return 403; }
     location / {
       include /etc/nginx/fastcgi_params;
       fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;

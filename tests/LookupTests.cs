@@ -17,6 +17,7 @@ public class LookupTests
 	[InlineData("203.0.113.200", "地址:中国 上海市")]
 	[InlineData("100.64.0.1", "地址:未知IP!")]
 	[InlineData("192.0.2", "无效的IP地址!")]
+	[InlineData("www.example.com.cn", "无效的IP地址!")]
 	public void IpsearchReadsEachKindOfRecord(string ip, string place)
 	{
 		Assert.EndsWith(place, new IpLocator().ipsearch(AppData + "ip.dat", ip, "1"));

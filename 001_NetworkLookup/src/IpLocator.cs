@@ -97,11 +97,13 @@ namespace NetworkLookup
 		       string result;
 		
 		       vSplitTest=szAddr.Split('.');
-		       if (vSplitTest.Length<4) return tmp+"IP: "+HtmlText(cs1)+" 无效的IP地址!";
+		       long p0=0,p1=0,p2=0,p3=0;
+		       if (vSplitTest.Length<4 || !long.TryParse(vSplitTest[0],out p0) || !long.TryParse(vSplitTest[1],out p1)
+		       || !long.TryParse(vSplitTest[2],out p2) || !long.TryParse(vSplitTest[3],out p3)) return tmp+"IP: "+HtmlText(cs1)+" 无效的IP地址!";
 
-		       temp = long.Parse(vSplitTest[3]) + long.Parse(vSplitTest[2]) * 256
-		       + long.Parse(vSplitTest[1]) * 256 * 256
-		       + long.Parse(vSplitTest[0]) * 256 * 256 * 256;
+		       temp = p3 + p2 * 256
+		       + p1 * 256 * 256
+		       + p0 * 256 * 256 * 256;
 	           data_open(cs);
 		       // The header holds the offsets of the first and last index records as little-endian
 		       // 4-byte values.

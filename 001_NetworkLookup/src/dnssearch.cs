@@ -108,17 +108,23 @@ namespace NetworkLookup
 			else
 			  	sbre.Append(HtmlText(cs2)+"的信息如下:Version 2.0<br>");
 		    TcpClient tc=new TcpClient();
-		    tc.Connect(cs1,cs3);
-		    // The query is the name plus CRLF; lines are read until the server closes.
-		    Byte[] bytes=Encoding.ASCII.GetBytes(cs2+"\r\n");
-		    Stream str=tc.GetStream();
-		    str.Write(bytes,0,bytes.Length);
-		    StreamReader sr=new StreamReader(tc.GetStream(),Encoding.UTF8);
-		    string sa;
-		    while((sa=sr.ReadLine())!=null)
-		        sbre.Append(HtmlText(sa)+"\r\n<br>");
-		    sr.Close();
-		    tc.Close();
+		    try
+		    {
+		        tc.Connect(cs1,cs3);
+		        // The query is the name plus CRLF; lines are read until the server closes.
+		        Byte[] bytes=Encoding.ASCII.GetBytes(cs2+"\r\n");
+		        Stream str=tc.GetStream();
+		        str.Write(bytes,0,bytes.Length);
+		        StreamReader sr=new StreamReader(tc.GetStream(),Encoding.UTF8);
+		        string sa;
+		        while((sa=sr.ReadLine())!=null)
+		            sbre.Append(HtmlText(sa)+"\r\n<br>");
+		        sr.Close();
+		    }
+		    finally
+		    {
+		        tc.Close();
+		    }
 		    return sbre;
 		}
 

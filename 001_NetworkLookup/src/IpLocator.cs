@@ -97,7 +97,7 @@ namespace NetworkLookup
 		       string result;
 		
 		       vSplitTest=szAddr.Split('.');
-		       long p0=0,p1=0,p2=0,p3=0;
+		       long p0,p1,p2,p3;
 		       if (vSplitTest.Length<4 || !long.TryParse(vSplitTest[0],out p0) || !long.TryParse(vSplitTest[1],out p1)
 		       || !long.TryParse(vSplitTest[2],out p2) || !long.TryParse(vSplitTest[3],out p3)) return tmp+"IP: "+HtmlText(cs1)+" 无效的IP地址!";
 

@@ -3,11 +3,11 @@
 # with the whois stand-in on 127.0.0.1:43. It runs in the background; starting it again restarts it.
 set -e
 cd "$(dirname "$0")"
-site=$PWD/002_part/src run=$PWD/run
+site=$PWD/site run=$PWD/run
 mkdir -p $run
 kill $(cat $run/*.pid 2>/dev/null) 2>/dev/null || true
 rm -f $run/*.pid
-dotnet build -nologo -v q 002_part/src/site.csproj
+dotnet build -nologo -v q site/site.csproj
 mcs -out:$run/whois.exe stubs/whois.cs
 [ -f $site/App_Data/dns.db ] || sqlite3 $site/App_Data/dns.db < $site/App_Data/dns.sql
 cat > $run/nginx.conf <<END

@@ -9,7 +9,7 @@ using Xunit;
 
 public class LookupTests
 {
-	static readonly string AppData = PageTests.Root + "002_part/src/App_Data/";
+	static readonly string AppData = PageTests.Root + "site/App_Data/";
 
 	[Theory]
 	[InlineData("192.0.2.1", "地址:测试网络TEST-NET-1")]

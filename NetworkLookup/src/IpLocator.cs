@@ -57,7 +57,7 @@ namespace NetworkLookup
 		           buffer=br.ReadBytes(3);
 		           // Three little-endian bytes form a file offset; for example, bytes 0x10, 0x20,
 		           // 0x03 give 16 + 32*256 + 3*65536 = 204816.
-		           pos=long.Parse("1")*buffer[0]+long.Parse("1")*buffer[1]*256+long.Parse("1")*buffer[2]*256*256; 
+		           pos=buffer[0]+buffer[1]*256+buffer[2]*256*256; 
 		  	    }
 		       else
 		          break;
@@ -108,8 +108,8 @@ namespace NetworkLookup
 		       // The header holds the offsets of the first and last index records as little-endian
 		       // 4-byte values.
 		       buffer=br.ReadBytes(8);
-		       headip=long.Parse("1")*buffer[0]+long.Parse("1")*buffer[1]*256+long.Parse("1")*buffer[2]*256*256+long.Parse("1")*buffer[3]*256*256*256;
-		       tailip=long.Parse("1")*buffer[4]+long.Parse("1")*buffer[5]*256+long.Parse("1")*buffer[6]*256*256+long.Parse("1")*buffer[7]*256*256*256;
+		       headip=buffer[0]+buffer[1]*256+buffer[2]*256*256+(long)buffer[3]*256*256*256;
+		       tailip=buffer[4]+buffer[5]*256+buffer[6]*256*256+(long)buffer[7]*256*256*256;
 		       // Each index record is 7 bytes: the start address, then a 3-byte offset to the end
 		       // address and a flag byte.
 		       rangb=(tailip-headip)/7;
@@ -125,13 +125,13 @@ namespace NetworkLookup
 			     mid=headip+((rangl)*7);
 			     br.BaseStream.Seek(mid,0);    //设置指针位置
 			     buffer=br.ReadBytes(7);
-			     rangstartip=long.Parse("1")*buffer[0]+long.Parse("1")*buffer[1]*256+long.Parse("1")*buffer[2]*256*256+long.Parse("1")*buffer[3]*256*256*256;
-			     rangc=long.Parse("1")*buffer[4]+long.Parse("1")*buffer[5]*256+long.Parse("1")*buffer[6]*256*256;
+			     rangstartip=buffer[0]+buffer[1]*256+buffer[2]*256*256+(long)buffer[3]*256*256*256;
+			     rangc=buffer[4]+buffer[5]*256+buffer[6]*256*256;
 
 			     br.BaseStream.Seek(rangc,0);   
 			     buffer=br.ReadBytes(5);
-			     rangendip=long.Parse("1")*buffer[0]+long.Parse("1                                                              ")*buffer[1]*256+long.Parse("1")*buffer[2]*256*256+long.Parse("1")*buffer[3]*256*256*256;
-			     country=long.Parse("1")*buffer[4];
+			     rangendip=buffer[0]+buffer[1]*256+buffer[2]*256*256+(long)buffer[3]*256*256*256;
+			     country=buffer[4];
 			     if((rangstartip<=temp)&&(rangendip>=temp))
 			     {
 				    break;
@@ -154,14 +154,14 @@ namespace NetworkLookup
 		      mid=headip+((rangl)*7);
 		      br.BaseStream.Seek(mid,0);    //设置指针位置
 		      buffer=br.ReadBytes(7);
-		      rangstartip=long.Parse("1")*buffer[0]+long.Parse("1")*buffer[1]*256+long.Parse("1")*buffer[2]*256*256+long.Parse("1")*buffer[3]*256*256*256;
-		      rangc=long.Parse("1")*buffer[4]+long.Parse("1")*buffer[5]*256+long.Parse("1")*buffer[6]*256*256;
+		      rangstartip=buffer[0]+buffer[1]*256+buffer[2]*256*256+(long)buffer[3]*256*256*256;
+		      rangc=buffer[4]+buffer[5]*256+buffer[6]*256*256;
 
 		
 		      br.BaseStream.Seek(rangc,0);   
 		      buffer=br.ReadBytes(5);
-		      rangendip=long.Parse("1")*buffer[0]+long.Parse("1")*buffer[1]*256+long.Parse("1")*buffer[2]*256*256+long.Parse("1")*buffer[3]*256*256*256;
-		      country=long.Parse("1")*buffer[4];
+		      rangendip=buffer[0]+buffer[1]*256+buffer[2]*256*256+(long)buffer[3]*256*256*256;
+		      country=buffer[4];
 	
 	          if((rangstartip<=temp)&&(rangendip>=temp)) ok=true;
 		      bender="";

@@ -84,19 +84,18 @@ namespace NetworkLookup
 /* 查询IP地址并返回 */
        public string ipsearch(string cs,string cs1,string cs2)
           {
-	       long headip,tailip,rangb,rangc,mid,rangendip,rangstartip,temp,cp,rangcp,rangl,CountryFlag;
+	       long headip,tailip,rangb,rangc,mid,rangendip,rangstartip,temp,cp,rangcp,rangl;
 	       byte[] buffer;
 	       string bender;
 		       string tmp = "";
 		       if (cs2 != "<banner-key>")
 			       tmp = "版权:示例工作室 http://www.studio.example QQ:10000000<br>";
 		   
-		       string szAddr=cs1;
 		       string[] vSplitTest; //分离测试数组
 		       bool ok; //是否命中IP段
 		       string result;
 		
-		       vSplitTest=szAddr.Split('.');
+		       vSplitTest=cs1.Split('.');
 		       long p0,p1,p2,p3;
 		       if (vSplitTest.Length<4 || !long.TryParse(vSplitTest[0],out p0) || !long.TryParse(vSplitTest[1],out p1)
 		       || !long.TryParse(vSplitTest[2],out p2) || !long.TryParse(vSplitTest[3],out p3)) return tmp+"IP: "+HtmlText(cs1)+" 无效的IP地址!";
@@ -167,8 +166,7 @@ namespace NetworkLookup
 		      bender="";
 		      if(ok)
 		      {
-			     CountryFlag=country;
-			     switch(CountryFlag)
+			     switch(country)
 			     {
 			       case 1:			   
 			         // The country text follows the 4-byte end address; the region is read from

@@ -26,10 +26,9 @@ namespace NetworkLookup
 		string sb="";
 		if(cs2=="域名")
 		{
-			string cs4=cs.ToLower();
 			string spstr;
 			string[] fen;
-			fen=cs4.Split('.');
+			fen=cs.ToLower().Split('.');
 			bool pd=true;
 			// Tries the full name, then drops the leftmost label each pass; "a.b.com" checks
 			// "a.b.com", "b.com", "com", and the first match wins.

@@ -11,9 +11,9 @@ namespace NetworkLookup
     	private long country=0;
     	   
 /* 打开纯真IP数据库文件 */
-		public void data_open(string cs)
+		public void data_open(string datafile)
 		  {
-		     fs=new FileStream(cs,FileMode.Open,FileAccess.Read); 
+		     fs=new FileStream(datafile,FileMode.Open,FileAccess.Read); 
              br=new BinaryReader(fs,System.Text.Encoding.Default);
 		   }
 	  
@@ -39,21 +39,21 @@ namespace NetworkLookup
 	           }
 
 /* 从offset位置读取3个字节为一个long，因为地区的记录为以0结束的字符串 */
-        public string getstr(long cs)
+        public string getstr(long offset)
           {
-	         long ip,pos;
+	         long mode,pos;
 	         byte[] buffer;
 	         bool with_data=true;
-	         pos=cs;
+	         pos=offset;
 	         while(true)
              {
 	            br.BaseStream.Seek(pos,0);
-		        ip=br.ReadByte();
+		        mode=br.ReadByte();
 		        // Bytes 1 and 2 are redirects whose target is the following 3-byte offset,
 		        // followed until another byte appears; a byte 2 sets country to 2.
-		        if((ip==1)||(ip==2))
+		        if((mode==1)||(mode==2))
 		         {
-		           if(ip==2) country=2;
+		           if(mode==2) country=2;
 		           buffer=br.ReadBytes(3);
 		           // Three little-endian bytes form a file offset; for example, bytes 0x10, 0x20,
 		           // 0x03 give 16 + 32*256 + 3*65536 = 204816.
@@ -82,11 +82,11 @@ namespace NetworkLookup
           }
 
 /* 查询IP地址并返回 */
-       public string ipsearch(string cs,string cs1,string cs2)
+       public string ipsearch(string datafile,string ip,string cs2)
           {
-	       long headip,tailip,rangb,rangc,mid,rangendip,rangstartip,temp,cp,rangcp,rangl;
+	       long headip,tailip,rangb,rangc,mid,rangendip,rangstartip,ipnum,cp,rangcp,rangl;
 	       byte[] buffer;
-	       string bender;
+	       string address;
 		       string tmp = "";
 		       if (cs2 != "<banner-key>")
 			       tmp = "版权:示例工作室 http://www.studio.example QQ:10000000<br>";
@@ -95,15 +95,15 @@ namespace NetworkLookup
 		       bool ok; //是否命中IP段
 		       string result;
 		
-		       vSplitTest=cs1.Split('.');
+		       vSplitTest=ip.Split('.');
 		       long p0,p1,p2,p3;
 		       if (vSplitTest.Length<4 || !long.TryParse(vSplitTest[0],out p0) || !long.TryParse(vSplitTest[1],out p1)
-		       || !long.TryParse(vSplitTest[2],out p2) || !long.TryParse(vSplitTest[3],out p3)) return tmp+"IP: "+HtmlText(cs1)+" 无效的IP地址!";
+		       || !long.TryParse(vSplitTest[2],out p2) || !long.TryParse(vSplitTest[3],out p3)) return tmp+"IP: "+HtmlText(ip)+" 无效的IP地址!";
 
-		       temp = p3 + p2 * 256
+		       ipnum = p3 + p2 * 256
 		       + p1 * 256 * 256
 		       + p0 * 256 * 256 * 256;
-	           data_open(cs);
+	           data_open(datafile);
 		       // The header holds the offsets of the first and last index records as little-endian
 		       // 4-byte values.
 		       buffer=br.ReadBytes(8);
@@ -131,11 +131,11 @@ namespace NetworkLookup
 			     buffer=br.ReadBytes(5);
 			     rangendip=buffer[0]+buffer[1]*256+buffer[2]*256*256+(long)buffer[3]*256*256*256;
 			     country=buffer[4];
-			     if((rangstartip<=temp)&&(rangendip>=temp))
+			     if((rangstartip<=ipnum)&&(rangendip>=ipnum))
 			     {
 				    break;
 			      }
-			     if(rangstartip>temp)
+			     if(rangstartip>ipnum)
 				    rangcp=rangl;
 			     else
 				   if((cp+rangcp-rangl*2)==1)
@@ -162,8 +162,8 @@ namespace NetworkLookup
 		      rangendip=buffer[0]+buffer[1]*256+buffer[2]*256*256+(long)buffer[3]*256*256*256;
 		      country=buffer[4];
 	
-	          if((rangstartip<=temp)&&(rangendip>=temp)) ok=true;
-		      bender="";
+	          if((rangstartip<=ipnum)&&(rangendip>=ipnum)) ok=true;
+		      address="";
 		      if(ok)
 		      {
 			     switch(country)
@@ -171,28 +171,28 @@ namespace NetworkLookup
 			       case 1:			   
 			         // The country text follows the 4-byte end address; the region is read from
 			         // where the reader stopped.
-			         bender=getstr(rangc+4);
-					 bender+=getstr(br.BaseStream.Position);
+			         address=getstr(rangc+4);
+					 address+=getstr(br.BaseStream.Position);
 				     break;
 			       case 2:
 				     // With flag 2 the region comes from rangc+8, after the flag byte and its
 				     // 3-byte offset.
-				     bender=getstr(rangc+4);
+				     address=getstr(rangc+4);
 				     if(country!=1)
-					   bender=bender+" "+getstr(rangc+8);
+					   address=address+" "+getstr(rangc+8);
 				     break;
 			       default:
-				     bender=getstr(rangc+4);
-				     bender+=getstr(br.BaseStream.Position);
+				     address=getstr(rangc+4);
+				     address+=getstr(br.BaseStream.Position);
 			       		break;
 			       }
 		     }
 		
 		     data_close();
-		     if (bender=="")
-		     result=tmp+"IP: "+HtmlText(cs1)+"<br>地址:未知IP!";
+		     if (address=="")
+		     result=tmp+"IP: "+HtmlText(ip)+"<br>地址:未知IP!";
 		     else
-		        result=tmp+"IP: "+HtmlText(cs1)+"<br>地址:"+HtmlText(bender);
+		        result=tmp+"IP: "+HtmlText(ip)+"<br>地址:"+HtmlText(address);
 		     return result;
 		   }
         }

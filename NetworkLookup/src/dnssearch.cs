@@ -15,20 +15,20 @@ namespace NetworkLookup
     public class dnssearch
     {
 //域名处理
-	public string FindDnsServer(string cs,string cs1,string cs2)
+	public string FindDnsServer(string name,string connectionString,string kind)
 	{
 		OleDbConnection link =new OleDbConnection();
-		link.ConnectionString =cs1;
+		link.ConnectionString =connectionString;
 		link.Open();
 		OleDbDataReader reader;
 		OleDbCommand command;
 		string sql;
-		string sb="";
-		if(cs2=="域名")
+		string whoisserver="";
+		if(kind=="域名")
 		{
 			string spstr;
 			string[] fen;
-			fen=cs.ToLower().Split('.');
+			fen=name.ToLower().Split('.');
 			bool pd=true;
 			// Tries the full name, then drops the leftmost label each pass; "a.b.com" checks
 			// "a.b.com", "b.com", "com", and the first match wins.
@@ -49,11 +49,11 @@ namespace NetworkLookup
 				reader=command.ExecuteReader();
 				while(reader.Read())
 				{
-					string his=reader["bs"].ToString();
-					foreach(string var in his.Split(','))
-						if(var==spstr)
+					string bslist=reader["bs"].ToString();
+					foreach(string entry in bslist.Split(','))
+						if(entry==spstr)
 						{
-						   sb=reader["server"].ToString();
+						   whoisserver=reader["server"].ToString();
 						   pd=false;
 						   break;
 						}
@@ -75,7 +75,7 @@ namespace NetworkLookup
 			if(pd==true)
 				return "none";
 			else
-				return sb;
+				return whoisserver;
 		}else
 		{
 			sql="select * from dns where bs='IP查询'";
@@ -99,7 +99,7 @@ namespace NetworkLookup
 		}	
 	}
 //查询处理
-		public StringBuilder QueryWhois(string cs1,string cs2,int cs3,int cs4)
+		public StringBuilder QueryWhois(string server,string cs2,int port,int cs4)
 		{
 		    StringBuilder sbre=new StringBuilder();
 		    if(cs4!=999)
@@ -109,7 +109,7 @@ namespace NetworkLookup
 		    TcpClient tc=new TcpClient();
 		    try
 		    {
-		        tc.Connect(cs1,cs3);
+		        tc.Connect(server,port);
 		        // The query is the name plus CRLF; lines are read until the server closes.
 		        Byte[] bytes=Encoding.ASCII.GetBytes(cs2+"\r\n");
 		        Stream str=tc.GetStream();

@@ -14,17 +14,17 @@ public class data : System.Web.UI.Page
 
     public void Page_Load(object sender, System.EventArgs e)
     {
-             string  cs="Provider=Microsoft.Jet.OLEDB.4.0;Data Source="+Server.MapPath(((System.Collections.Specialized.NameValueCollection)ConfigurationSettings.GetConfig("jalvatro"))["database"].ToString());
-			conndata(cs,0);
+             string  connstr="Provider=Microsoft.Jet.OLEDB.4.0;Data Source="+Server.MapPath(((System.Collections.Specialized.NameValueCollection)ConfigurationSettings.GetConfig("jalvatro"))["database"].ToString());
+			conndata(connstr,0);
 			if(!Page.IsPostBack) 
 			 BindData();
      }
 
-	public  void conndata(string cs,int cs1)
+	public  void conndata(string connstr,int mode)
 	{
-		if(cs1==0)
+		if(mode==0)
 		{
-			conn=new OleDbConnection(cs);
+			conn=new OleDbConnection(connstr);
 			conn.Open();
 		}
 		else

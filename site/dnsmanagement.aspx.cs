@@ -14,21 +14,21 @@ public class dnsip : System.Web.UI.Page
 	{
 		NetworkLookup.dnssearch  search=new NetworkLookup.dnssearch();
 		NetworkLookup.IpLocator  locator=new NetworkLookup.IpLocator();
-		string  cs="Provider=Microsoft.Jet.OLEDB.4.0;Data Source="+Server.MapPath(((System.Collections.Specialized.NameValueCollection)ConfigurationSettings.GetConfig("jalvatro"))["database"].ToString());	
-		string newstr=search.FindDnsServer(dns.Text,cs,score.SelectedItem.Text);
-		if(newstr=="none")
+		string  connstr="Provider=Microsoft.Jet.OLEDB.4.0;Data Source="+Server.MapPath(((System.Collections.Specialized.NameValueCollection)ConfigurationSettings.GetConfig("jalvatro"))["database"].ToString());	
+		string server=search.FindDnsServer(dns.Text,connstr,score.SelectedItem.Text);
+		if(server=="none")
 			result.Text="无法定位你需要查询域名的WHOIS服务器,请及时更新数据库!";
 		else
 		{
 		 if (score.SelectedItem.Text=="IP")
 		 {
-		    System.Text.StringBuilder newstr1=search.QueryWhois(newstr,dns.Text,43,999);
-		    result.Text= locator.ipsearch(Server.MapPath(((System.Collections.Specialized.NameValueCollection)ConfigurationSettings.GetConfig("jalvatro"))["ipdata"].ToString()),dns.Text,"1")+"<br><br>"+newstr1.ToString();
+		    System.Text.StringBuilder whois=search.QueryWhois(server,dns.Text,43,999);
+		    result.Text= locator.ipsearch(Server.MapPath(((System.Collections.Specialized.NameValueCollection)ConfigurationSettings.GetConfig("jalvatro"))["ipdata"].ToString()),dns.Text,"1")+"<br><br>"+whois.ToString();
 		 }
 		 else
 		 {
-		    System.Text.StringBuilder newstr2=search.QueryWhois(newstr,dns.Text,43,0);
-		    result.Text=newstr2.ToString();
+		    System.Text.StringBuilder whois=search.QueryWhois(server,dns.Text,43,0);
+		    result.Text=whois.ToString();
 		 } 
 		}  
 	}
